@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class DestroyIfMobile : MonoBehaviour {
+	void Start () {
+	}
+}

@@ -1,0 +1,11 @@
+namespace XInputDotNetPure
+{
+	/// <summary>
+	/// Pressed is 0, so default(ButtonState) is Pressed.
+	/// </summary>
+	public enum ButtonState 
+    {
+        Pressed,
+        Released
+	}
+}
