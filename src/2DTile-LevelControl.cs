@@ -219,18 +219,13 @@ public class LevelControl : MonoBehaviour {
 				
 				// The level counts as cleared once the number of tagged enemies drops to
 				// numEnemiesOnSceneToWin or fewer. With the default 0, every enemy must be gone.
+				allEnemiesHaveBeenKilled = numEnemiesOnSceneToWin >= numEnemiesOnScene;
 				if (numEnemiesOnSceneToWin >= numEnemiesOnScene) {
 					
 					if (selectedWinCondition == "DefeatWavesAndKillEnemies") {//if the win cond is to wait for the waves and kill all enemies
 						//was every wave defeated?
 						if (allWavesHaveBeenDefeated) {//yes
 							isLevelComplete = true;
-						} else {//no
-							// The first time enemies are cleared under the combined condition, the
-							// level is only flagged and wave spawning stops. It completes on a
-							// later frame when this branch runs again.
-							allWavesHaveBeenDefeated = true;
-							runWavesOnThisLevel = false;
 						}
 					} else if (selectedWinCondition == "KillAllEnemies") {//win cond is just to kill enemies w/o waves
 						isLevelComplete = true;

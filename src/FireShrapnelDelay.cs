@@ -59,19 +59,18 @@ public class FireShrapnelDelay : MonoBehaviour
 					// bullets gives 11.25 degrees apart.
 					muzzle.Rotate(new Vector3(0,0,multiShotRadius/bulletsToShoot));
 					Instantiate(bulletPrefab, transform.position, muzzle.rotation);
-			          // The wait lets the frame end, so the Destroy below, reached after the first
-			          // bullet, ends the object and this coroutine before later shots fire.
 			          yield return new WaitForSeconds(delayBetweenShots);
 				
 					if(speakSFX.Length > 0)
 					{
 						AudioSource.PlayClipAtPoint(speakSFX[Random.Range(0, speakSFX.Length)], transform.position);
 					}
-					
-					if(killGameObject)
-					{
-						Destroy (gameObject);
-					}
+			}
+			
+			// Destroyed only after the last bullet, since destroying the object ends this coroutine.
+			if(killGameObject)
+			{
+				Destroy (gameObject);
 			}
 		}
 		

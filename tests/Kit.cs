@@ -116,4 +116,42 @@ public static class Kit
 		}
 		return player;
 	}
+
+	/// <summary>A GenericEnemy that neither moves nor shoots until its fields say so.</summary>
+	public static GenericEnemy Enemy(Vector3 at, int hp = 2, string name = "Enemy")
+	{
+		GameObject go = new GameObject(name);
+		go.tag = "Enemy";
+		go.transform.position = at;
+		go.AddComponent<Rigidbody>();
+		go.AddComponent<SphereCollider>();
+		go.AddComponent<SpriteRenderer>();
+		return With(go.AddComponent<GenericEnemy>(), "startingHP", hp, "isEnemyStationary", true, "shoots", false,
+			"bloodPrefab", Prefab("EnemyBlood"), "deathPrefab", Prefab("EnemyDeath"), "bulletPrefab", BulletPrefab("EnemyBullet"),
+			"minMoveSpeed", 0f, "maxMoveSpeed", 0f);
+	}
+
+	public static HUD Hud()
+	{
+		GameObject go = new GameObject("HUD");
+		SpriteRenderer[] hearts = new SpriteRenderer[3];
+		for (int i = 0; i < hearts.Length; i++) hearts[i] = Child(go, "Heart" + i).AddComponent<SpriteRenderer>();
+		return With(go.AddComponent<HUD>(), "heartIcons", hearts, "goodHeart", new Sprite { name = "good" }, "badHeart", new Sprite { name = "bad" },
+			"waveTextMeshes", new[] { Child(go, "Wave").AddComponent<TextMesh>() },
+			"enemiesKillText", Child(go, "Kills").AddComponent<TextMesh>(),
+			"sidekicksRescuedText", Child(go, "Rescues").AddComponent<TextMesh>(),
+			"meterGameObject", Child(go, "Meter"));
+	}
+
+	public static LevelControl Level(LevelControl.WinConditions win, HUD hud = null, params Wave[] waves)
+	{
+		GameObject go = new GameObject("Level");
+		LevelControl level = go.AddComponent<LevelControl>();
+		level.winConditionType = win;
+		level.timeToWaitBeforeCountingBegins = 1f;
+		return With(level, "waves", waves, "hud", hud, "spawnPoint", Child(go, "SpawnPoint").transform,
+			"spawnEffect", Prefab("SpawnEffect"), "levelCompleteAnimation", go.AddComponent<Animator>(),
+			"gameOverText", Child(go, "GameOver").AddComponent<TextMesh>(),
+			"gameOverTextDropShadow", Child(go, "GameOverShadow").AddComponent<TextMesh>());
+	}
 }
