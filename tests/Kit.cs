@@ -149,6 +149,8 @@ public static class Kit
 		LevelControl level = go.AddComponent<LevelControl>();
 		level.winConditionType = win;
 		level.timeToWaitBeforeCountingBegins = 1f;
+		// Level complete and death reset the keys, so a level holds a key inventory.
+		With(go.AddComponent<KeyInventory>(), "keyList", new[] { Child(go, "BlueKey") });
 		return With(level, "waves", waves, "hud", hud, "spawnPoint", Child(go, "SpawnPoint").transform,
 			"spawnEffect", Prefab("SpawnEffect"), "levelCompleteAnimation", go.AddComponent<Animator>(),
 			"gameOverText", Child(go, "GameOver").AddComponent<TextMesh>(),
