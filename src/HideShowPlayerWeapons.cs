@@ -40,11 +40,11 @@ public class HideShowPlayerWeapons : MonoBehaviour {
 
 	/// <summary>
 	/// Everything is hidden first so that exactly one weapon stays active. The knife and chainsaw
-	/// are optional and are skipped when unassigned. lastWeaponType is not written here, so Update
-	/// calls this again on every frame after the first weapon change.
+	/// are optional and are skipped when unassigned.
 	/// </summary>
 	private void UpdateWeaponType()
 	{
+		lastWeaponType = Player.currentWeaponType;
 		this.weaponGun.gameObject.SetActive(false);
 		this.weaponMachineGun.gameObject.SetActive(false);
 		this.weaponShotgun.gameObject.SetActive(false);

@@ -148,10 +148,11 @@ public class EffectTests : GameTest
 		List<GameObject> models = new List<GameObject>();
 		AudioSource source = null;
 		Animation fan = null;
+		Player.currentWeaponType = WeaponType.Shotgun;
 		Host.BuildScene(() =>
 		{
 			Kit.Camera();
-			GameObject hands = Kit.Child(Kit.Player(Vector3.zero, weapon: WeaponType.Shotgun).gameObject, "Hands");
+			GameObject hands = Kit.Child(Kit.Player(Vector3.zero).gameObject, "Hands");
 			HideShowPlayerWeapons show = hands.AddComponent<HideShowPlayerWeapons>();
 			foreach (string weapon in weapons)
 			{
@@ -170,10 +171,11 @@ public class EffectTests : GameTest
 		Assert.InRange(source.pitch, 1.5f, 2f);
 		Assert.InRange(fan["Spin"].speed, 1.5f, 2f);
 
-		// Awake showed the gun; once the player's Start sets the shotgun, Update swaps to it.
-		Assert.True(models[0].activeSelf);
+		// Awake showed the shotgun of the last level; once the player's Start sets the gun, Update
+		// swaps to it.
+		Assert.True(models[2].activeSelf);
 		Host.Step();
-		Assert.Equal(new[] { "weaponShotgun" }, models.FindAll(m => m.activeSelf).ConvertAll(m => m.name));
+		Assert.Equal(new[] { "weaponGun" }, models.FindAll(m => m.activeSelf).ConvertAll(m => m.name));
 	}
 
 	[Fact]
