@@ -64,7 +64,6 @@ namespace UnityEngine
 	public sealed class Animation : Behaviour
 	{
 		Dictionary<string, AnimationState> states = new Dictionary<string, AnimationState>();
-		string playing;
 
 		public AnimationState this[string name]
 		{
@@ -76,8 +75,7 @@ namespace UnityEngine
 			}
 		}
 
-		public void CrossFade(string animation) { playing = animation; }
-		public bool IsPlaying(string name) { return playing == name; }
+		public void CrossFade(string animation) { }
 	}
 
 	public sealed class AudioSource : Behaviour
@@ -92,18 +90,13 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Orthographic, looking along its forward axis; aspect follows the screen unless set.
+	/// Orthographic, looking along its forward axis; its aspect is the screen's.
 	/// </summary>
 	public sealed class Camera : Behaviour
 	{
 		public float orthographicSize = 5f;
-		float fixedAspect;
 
-		public float aspect
-		{
-			get { return fixedAspect > 0f ? fixedAspect : Screen.width / (float)Screen.height; }
-			set { fixedAspect = value; }
-		}
+		public float aspect { get { return Screen.width / (float)Screen.height; } }
 
 		/// <summary>The first enabled camera tagged MainCamera.</summary>
 		public static Camera main

@@ -15,8 +15,6 @@ namespace UnityEngine
 		public string tag = "Untagged";
 		public int layer;
 
-		public GameObject() : this("New Game Object") { }
-
 		public GameObject(string name) : this(name, true, true) { }
 
 		internal GameObject(string name, bool inScene, bool active)
@@ -214,7 +212,6 @@ namespace UnityEngine
 
 	public enum Space
 	{
-		World,
 		Self
 	}
 
@@ -286,17 +283,17 @@ namespace UnityEngine
 			return new Vector3(local.x / s.x, local.y / s.y, local.z / s.z);
 		}
 
-		public void Rotate(Vector3 eulerAngles, Space relativeTo = Space.Self)
+		public void Rotate(Vector3 eulerAngles)
 		{
-			if (relativeTo == Space.Self) _localRotation = _localRotation * Quaternion.Euler(eulerAngles);
-			else rotation = Quaternion.Euler(eulerAngles) * rotation;
+			_localRotation = _localRotation * Quaternion.Euler(eulerAngles);
 		}
 
 		public void Rotate(float x, float y, float z) { Rotate(new Vector3(x, y, z)); }
 
+		/// <summary>Along the transform's own axes.</summary>
 		public void Translate(Vector3 translation, Space relativeTo = Space.Self)
 		{
-			position = position + (relativeTo == Space.Self ? rotation * translation : translation);
+			position = position + rotation * translation;
 		}
 	}
 }

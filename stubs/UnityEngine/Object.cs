@@ -35,12 +35,6 @@ namespace UnityEngine
 		public override int GetHashCode() { return base.GetHashCode(); }
 		public override string ToString() { return name + " (" + GetType().FullName + ")"; }
 
-		public static Object Instantiate(Object original)
-		{
-			GameObject root = original as GameObject ?? ((Component)original).gameObject;
-			return Instantiate(original, root.transform.position, root.transform.rotation);
-		}
-
 		/// <summary>
 		/// Clones the hierarchy: new component instances with their serialized fields copied and
 		/// references into the clone pointed at the clone's own objects.
