@@ -25,6 +25,20 @@ public class SidekickTests : GameTest
 			"hurtSource", sfx, "hurtSFX", new[] { new AudioClip { name = "ouch" } }, "gunFireSFX", sfx, "prisonerFreedSFX", sfx);
 	}
 
+	/// <summary>A started scene: camera, player at the origin and a free sidekick 2 to its right.</summary>
+	static Sidekick BesideThePlayer()
+	{
+		Sidekick sidekick = null;
+		Host.BuildScene(() =>
+		{
+			Kit.Camera();
+			Kit.Player(Vector3.zero);
+			sidekick = Make(new Vector3(2f, 0f, 0f));
+		});
+		Host.Step();
+		return sidekick;
+	}
+
 	static GameObject Part(Sidekick sidekick, string name)
 	{
 		return Host.Get<GameObject>(sidekick, name);
@@ -180,14 +194,7 @@ public class SidekickTests : GameTest
 	[Fact]
 	public void SidekickHurtFlashesShrinksItsMeterAndDies()
 	{
-		Sidekick sidekick = null;
-		Host.BuildScene(() =>
-		{
-			Kit.Camera();
-			Kit.Player(Vector3.zero);
-			sidekick = Make(new Vector3(2f, 0f, 0f));
-		});
-		Host.Step();
+		Sidekick sidekick = BesideThePlayer();
 		SpriteRenderer body = sidekick.GetComponentsInChildren<SpriteRenderer>()[0];
 		GameObject meter = Part(sidekick, "healthMeterGameObject");
 
@@ -211,14 +218,7 @@ public class SidekickTests : GameTest
 	[Fact]
 	public void SidekickIgnoresDamageWhilstThePlayerIsInvincibleOrTheLevelIsComplete()
 	{
-		Sidekick sidekick = null;
-		Host.BuildScene(() =>
-		{
-			Kit.Camera();
-			Kit.Player(Vector3.zero);
-			sidekick = Make(new Vector3(2f, 0f, 0f));
-		});
-		Host.Step();
+		Sidekick sidekick = BesideThePlayer();
 		Player.invincibilityEnabled = true;
 		sidekick.TakeDamage(sidekick.transform.position, Vector3.right, 1);
 		Player.invincibilityEnabled = false;
