@@ -1099,13 +1099,11 @@ public class GenericEnemy : MonoBehaviour, Damageable
 
         if (isEnemyAggressive == true)
         {
-            // Unlike Start, targetPosition here is the player's world position, so the direction
-            // comes from world coordinates and not from the offset between the two characters.
-            dir = ((Vector3)UnityEngine.Random.insideUnitCircle - targetPosition * -1).normalized;
+            dir = ((Vector3)UnityEngine.Random.insideUnitCircle - (targetPosition - myPosition) * -1).normalized;
         }
         else if (isEnemyDefensive == true)
         {
-            dir = ((Vector3)UnityEngine.Random.insideUnitCircle - targetPosition * 2).normalized;
+            dir = ((Vector3)UnityEngine.Random.insideUnitCircle - (targetPosition - myPosition) * 2).normalized;
         }
         else
         {

@@ -833,7 +833,6 @@ public class Player : MonoBehaviour, Damageable
                 CameraController.AddScreenShake(transform.up * lightningKickBack);
                 Quaternion lightningRotation = Quaternion.Euler( 0f, 0f, UnityEngine.Random.Range(-lightningArc, lightningArc) );
                 Quaternion ligDirection = bulletSpawnPoint.rotation * lightningRotation;
-                Instantiate(lightningBulletPrefab, bulletSpawnPoint.position, ligDirection);
                 
                 Transform weaponPre = PoolManager.Pools["Projectiles"].prefabs[lightningBulletPrefab.name];
                 Transform weaponBullet = PoolManager.Pools["Projectiles"].Spawn(weaponPre, bulletSpawnPoint.position, ligDirection);

@@ -448,6 +448,7 @@ public class Sidekick : MonoBehaviour, Damageable
     if (Pathfinder.IsPointSolid(playerPosition))
     {
       TeleportToPlayer();
+      return;
     }
 
     var direction = (waypoint - playerPosition).normalized;

@@ -121,15 +121,52 @@ public class LevelTests : GameTest
 		Assert.True(LevelControl.isLevelComplete);
 	}
 
-	[Fact]
-	public void TouchGameObjectCompletesWhenTheGoalIsTouched()
+	// The player at the origin and a TouchToWin goal 3 to its right, in a level won by win.
+	static LevelControl GoalLevel(Win win, out Player player, out GameObject goal)
 	{
-		Host.BuildScene(() => Kit.Level(Win.TouchGameObject));
+		Player walker = null;
+		GameObject touched = null;
+		LevelControl level = null;
+		Host.BuildScene(() =>
+		{
+			Kit.Camera();
+			walker = Kit.Player(Vector3.zero);
+			level = Kit.Level(win);
+			touched = new GameObject("Goal");
+			touched.transform.position = new Vector3(3f, 0f, 0f);
+			touched.AddComponent<BoxCollider>();
+			touched.AddComponent<TouchToWin>();
+		});
+		player = walker;
+		goal = touched;
+		return level;
+	}
+
+	static void WalkOntoTheGoal()
+	{
+		Host.SetAxis("Horizontal", 1f);
+		Host.StepSeconds(0.6f);
+		Host.SetAxis("Horizontal", 0f);
+	}
+
+	[Fact]
+	public void TouchGameObjectCompletesWhenThePlayerTouchesTheGoal()
+	{
+		Player player;
+		GameObject goal;
+		GoalLevel(Win.TouchGameObject, out player, out goal);
 		Host.Step(10);
 		Assert.False(LevelControl.isLevelComplete);
-		// What the goal sets when the player touches it.
-		LevelControl.touchToWinComplete = true;
-		Host.Step();
+
+		// Something other than the player touching the goal does not count.
+		GameObject crate = new GameObject("Crate");
+		crate.AddComponent<Rigidbody>();
+		crate.AddComponent<SphereCollider>();
+		crate.transform.position = goal.transform.position + new Vector3(0f, 0.9f, 0f);
+		Host.Step(5);
+		Assert.False(LevelControl.isLevelComplete);
+
+		WalkOntoTheGoal();
 		Assert.True(LevelControl.isLevelComplete);
 	}
 
@@ -153,25 +190,24 @@ public class LevelTests : GameTest
 	[Fact]
 	public void KillSpecificEnemyAndTouchNeedsBoth()
 	{
-		GameObject boss = null;
-		Host.BuildScene(() =>
+		Player player;
+		GameObject goal;
+		// First the kill, then the touch; then the other way round.
+		foreach (bool killFirst in new[] { true, false })
 		{
-			Kit.With(Kit.Level(Win.KillSpecificEnemyAndTouchGameobject), "killSpecificEnemyGameObject", "Boss");
-			boss = Enemy("Boss");
-		});
-		Host.Step();
-		LevelControl.touchToWinComplete = true;
-		Host.Step(5);
-		Assert.False(LevelControl.isLevelComplete);
+			Kit.With(GoalLevel(Win.KillSpecificEnemyAndTouchGameobject, out player, out goal), "killSpecificEnemyGameObject", "Boss");
+			GameObject boss = Enemy("Boss");
+			Host.Step();
+			if (killFirst) Object.Destroy(boss);
+			else WalkOntoTheGoal();
+			Host.Step(5);
+			Assert.False(LevelControl.isLevelComplete);
 
-		LevelControl.touchToWinComplete = false;
-		Object.Destroy(boss);
-		Host.Step(5);
-		Assert.False(LevelControl.isLevelComplete);
-
-		LevelControl.touchToWinComplete = true;
-		Host.Step();
-		Assert.True(LevelControl.isLevelComplete);
+			if (killFirst) WalkOntoTheGoal();
+			else Object.Destroy(boss);
+			Host.Step(2);
+			Assert.True(LevelControl.isLevelComplete);
+		}
 	}
 
 	static LevelControl TouchLevel(int number)

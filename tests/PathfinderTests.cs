@@ -119,5 +119,20 @@ public class PathfinderTests : GameTest
 
 		enemy.AlarmMe();
 		AssertWalksAroundTheWall(enemy.transform, player.transform, enemy.navigatingToPlayerSpeed);
+
+		// Within maximumRangeFromPlayer it roams: an aggressive enemy towards the player, a defensive one away.
+		GenericEnemy aggressive = null, defensive = null;
+		Host.BuildScene(() =>
+		{
+			Kit.Camera();
+			player = Kit.Player(new Vector3(20f, 0f, 0f));
+			System.Func<Vector3, string, GenericEnemy> roamer = (at, mode) => Kit.With(Kit.Enemy(at), mode, true, "useJPS", true,
+				"alwaysUseJPS", true, "isEnemyStationary", false, "minMoveSpeed", 4f, "maxMoveSpeed", 4f);
+			aggressive = roamer(new Vector3(24f, 3f, 0f), "isEnemyAggressive");
+			defensive = roamer(new Vector3(24f, -3f, 0f), "isEnemyDefensive");
+		});
+		Host.Step(10);
+		Assert.True(Vector3.Distance(aggressive.transform.position, player.transform.position) < 4.6f);
+		Assert.True(Vector3.Distance(defensive.transform.position, player.transform.position) > 5.3f);
 	}
 }

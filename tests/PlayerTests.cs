@@ -83,15 +83,18 @@ public class PlayerTests : GameTest
 	}
 
 	[Fact]
-	public void ShotgunsFireThreeAndFivePelletsAndRapidFireDividesTheWait()
+	public void ShotgunsFireThreeAndFivePelletsLightningOneBoltAndRapidFireDividesTheWait()
 	{
 		SpawnPool pool = null;
 		Host.BuildScene(() =>
 		{
 			Kit.Camera();
 			Bullet pellet = Kit.BulletPrefab("Pellet", pooled: true), super = Kit.BulletPrefab("SuperPellet", pooled: true);
-			pool = Kit.Pool(pellet.gameObject, super.gameObject);
-			Kit.With(Kit.Player(Vector3.zero, weapon: WeaponType.Shotgun), "shotgunBulletPrefab", pellet, "superShotgunBulletPrefab", super);
+			Bullet bolt = Kit.BulletPrefab("Bolt", pooled: true);
+			bolt.gameObject.tag = "Bolt";
+			pool = Kit.Pool(pellet.gameObject, super.gameObject, bolt.gameObject);
+			Kit.With(Kit.Player(Vector3.zero, weapon: WeaponType.Shotgun), "shotgunBulletPrefab", pellet, "superShotgunBulletPrefab", super,
+				"lightningBulletPrefab", bolt);
 		});
 		Player.rapidFireEnabled = true;
 		Player.adjustableFireRate = 2f;
@@ -107,6 +110,12 @@ public class PlayerTests : GameTest
 		Host.StepSeconds(0.1f);
 		Assert.Equal(1, Count(pool, "SuperPellet(Clone)"));
 		Assert.Equal(3 + 4, Count(pool, "Pellet(Clone)"));
+
+		// Lightning fires one pooled bolt a shot.
+		Player.currentWeaponType = WeaponType.Lightning;
+		Host.StepSeconds(0.25f);
+		Assert.Single(GameObject.FindGameObjectsWithTag("Bolt"));
+		Assert.Equal(1, Count(pool, "Bolt(Clone)"));
 	}
 
 	[Fact]

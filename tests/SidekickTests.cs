@@ -153,17 +153,26 @@ public class SidekickTests : GameTest
 	}
 
 	[Fact]
-	public void SidekickWithNoRouteToThePlayerTeleports()
+	public void SidekickWithNoRouteToThePlayerOrInAWallTeleports()
 	{
 		Player player = null;
 		Sidekick sidekick = null;
-		Host.BuildScene(() =>
+		System.Action<string[]> scene = rows => Host.BuildScene(() =>
 		{
-			PathfinderTests.Map("...#...", "...#...");
+			PathfinderTests.Map(rows);
 			Kit.Camera();
 			player = Kit.Player(PathfinderTests.BeyondWall);
 			sidekick = Make(PathfinderTests.BehindWall);
 		});
+		scene(new[] { "...#...", "...#..." });
+		Host.Step();
+		Assert.Equal(player.transform.position, sidekick.transform.position);
+
+		// On its path round the wall, the sidekick is pushed into the wall: it jumps onto the player.
+		scene(PathfinderTests.Wall);
+		Host.Step();
+		Assert.NotEqual(player.transform.position, sidekick.transform.position);
+		sidekick.transform.position = new Vector3(14f, -6f, 0f);
 		Host.Step();
 		Assert.Equal(player.transform.position, sidekick.transform.position);
 	}
