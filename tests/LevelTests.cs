@@ -121,24 +121,20 @@ public class LevelTests : GameTest
 		Assert.True(LevelControl.isLevelComplete);
 	}
 
-	// The player at the origin and a TouchToWin goal 3 to its right, in a level won by win.
-	static LevelControl GoalLevel(Win win, out Player player, out GameObject goal)
+	// The player at the origin and a TouchToWin goal at x = 3, in a level won by win.
+	static LevelControl GoalLevel(Win win)
 	{
-		Player walker = null;
-		GameObject touched = null;
 		LevelControl level = null;
 		Host.BuildScene(() =>
 		{
 			Kit.Camera();
-			walker = Kit.Player(Vector3.zero);
+			Kit.Player(Vector3.zero);
 			level = Kit.Level(win);
-			touched = new GameObject("Goal");
-			touched.transform.position = new Vector3(3f, 0f, 0f);
-			touched.AddComponent<BoxCollider>();
-			touched.AddComponent<TouchToWin>();
+			GameObject goal = new GameObject("Goal");
+			goal.transform.position = new Vector3(3f, 0f, 0f);
+			goal.AddComponent<BoxCollider>();
+			goal.AddComponent<TouchToWin>();
 		});
-		player = walker;
-		goal = touched;
 		return level;
 	}
 
@@ -152,9 +148,7 @@ public class LevelTests : GameTest
 	[Fact]
 	public void TouchGameObjectCompletesWhenThePlayerTouchesTheGoal()
 	{
-		Player player;
-		GameObject goal;
-		GoalLevel(Win.TouchGameObject, out player, out goal);
+		GoalLevel(Win.TouchGameObject);
 		Host.Step(10);
 		Assert.False(LevelControl.isLevelComplete);
 
@@ -162,7 +156,7 @@ public class LevelTests : GameTest
 		GameObject crate = new GameObject("Crate");
 		crate.AddComponent<Rigidbody>();
 		crate.AddComponent<SphereCollider>();
-		crate.transform.position = goal.transform.position + new Vector3(0f, 0.9f, 0f);
+		crate.transform.position = new Vector3(3f, 0.9f, 0f);
 		Host.Step(5);
 		Assert.False(LevelControl.isLevelComplete);
 
@@ -190,12 +184,10 @@ public class LevelTests : GameTest
 	[Fact]
 	public void KillSpecificEnemyAndTouchNeedsBoth()
 	{
-		Player player;
-		GameObject goal;
 		// First the kill, then the touch; then the other way round.
 		foreach (bool killFirst in new[] { true, false })
 		{
-			Kit.With(GoalLevel(Win.KillSpecificEnemyAndTouchGameobject, out player, out goal), "killSpecificEnemyGameObject", "Boss");
+			Kit.With(GoalLevel(Win.KillSpecificEnemyAndTouchGameobject), "killSpecificEnemyGameObject", "Boss");
 			GameObject boss = Enemy("Boss");
 			Host.Step();
 			if (killFirst) Object.Destroy(boss);
