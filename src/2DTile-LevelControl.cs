@@ -148,8 +148,10 @@ public class LevelControl : MonoBehaviour {
 		AudioSource.PlayClipAtPoint(gameOverSfx, Vector3.zero);
 
 
-		if (gameOverText.text != null) {
+		if (gameOverText != null) {
 			gameOverText.text = gameOverTextMessage;
+		}
+		if (gameOverTextDropShadow != null) {
 			gameOverTextDropShadow.text = gameOverTextMessage;
 		}
 

@@ -66,10 +66,11 @@ public class ArmorShardDamager : MonoBehaviour
     {
         print("Detected collision between " + gameObject.name + " and " + collisionInfo.collider.name);
 
-        // Every new contact is treated as a hit on a GenericEnemy, using this object's position
-        // and the contact's relative velocity.
-        collisionInfo.gameObject.GetComponent<GenericEnemy>().TakeDamage(transform.position, collisionInfo.relativeVelocity,
-                damageInflicted);
+        // Every new contact with a GenericEnemy hits it, using this object's position and the
+        // contact's relative velocity.
+        GenericEnemy enemy = collisionInfo.gameObject.GetComponent<GenericEnemy>();
+        if (enemy != null)
+            enemy.TakeDamage(transform.position, collisionInfo.relativeVelocity, damageInflicted);
     }
 
     void OnCollisionStay(Collision collisionInfo)

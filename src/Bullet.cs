@@ -139,6 +139,8 @@ public class Bullet : MonoBehaviour
 
                 if (hit.collider.CompareTag("Enemy") && bulletSurvivesEnemyHit)
                 {
+                    // It flies on into the enemy; a ray that starts inside a collider misses it.
+                    transform.Translate(Vector3.up * distanceToTravelBeforeChecking, Space.Self);
                 }
                 else
                 {
@@ -266,7 +268,7 @@ public class Bullet : MonoBehaviour
 
         if (isLightning && collisionInfo.gameObject.CompareTag("Prop"))
         {
-            collisionInfo.gameObject.GetComponent<GenericEnemy>().TakeDamage(transform.position, collisionInfo.relativeVelocity, damageInflicted);
+            ((Damageable)collisionInfo.gameObject.GetComponent(typeof(Damageable))).TakeDamage(transform.position, collisionInfo.relativeVelocity, damageInflicted);
         }
 
         if (isLandMine)

@@ -42,8 +42,9 @@ public class ColliderEnemyDamager : MonoBehaviour
     {
 
         // Damages once per new contact. Staying in contact does not repeat the damage.
-        collisionInfo.gameObject.GetComponent<GenericEnemy>().TakeDamage(transform.position, collisionInfo.relativeVelocity,
-                damageInflicted);
+        GenericEnemy enemy = collisionInfo.gameObject.GetComponent<GenericEnemy>();
+        if (enemy != null)
+            enemy.TakeDamage(transform.position, collisionInfo.relativeVelocity, damageInflicted);
     }
 
     void Update()

@@ -343,8 +343,8 @@ public class GenericEnemy : MonoBehaviour, Damageable
 		set 
 		{ 
 			// Every assignment that lands on 0 calls Die, including repeat hits in the same frame
-			// before the Destroy takes effect. Negative values are clamped, so HP never goes below
-			// 0.
+			// before the Destroy takes effect; Die acts only on the first. Negative values are
+			// clamped, so HP never goes below 0.
 			_hp = Mathf.Max(0,value); 
 			if (_hp == 0)
 			{
@@ -353,9 +353,12 @@ public class GenericEnemy : MonoBehaviour, Damageable
 		} 
 	}
 	protected int _hp = 0;
+	protected bool isDead = false;
 	
 	public void Die ()
     {
+        if (isDead) return;
+        isDead = true;
         if (isDeathPrefabPooled != true) // If the kill wont use Pooling then we do this routine
         {
             GameObject Boom = (GameObject)Instantiate(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);

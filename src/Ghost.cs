@@ -32,6 +32,7 @@ public class Ghost : MonoBehaviour, Damageable {
 	
 	protected Vector3 lastDamageVelocity;
 	protected int _hp;
+	protected bool isDead;
 	protected Animator animator;
 	
 	public void TakeDamage(Vector3 position, Vector3 velocity, int damageReceived) {
@@ -59,6 +60,8 @@ public class Ghost : MonoBehaviour, Damageable {
 		} }
 	
 	protected void Die() {
+		if (isDead) return;
+		isDead = true;
 		GameObject death = Instantiate(deathPrefab, transform.position - Vector3.forward, Quaternion.identity) as GameObject;
 		Destroy(death.gameObject, 1.0f);
 		
@@ -77,7 +80,7 @@ public class Ghost : MonoBehaviour, Damageable {
 			} else {
 				return true;
 			}
-			return true;
+			return false;
 		} 
 	}
 	

@@ -17,6 +17,7 @@ public class Rock : MonoBehaviour, Damageable {
 	
 	protected Vector3 lastDamageVelocity;
 	protected int _hp;
+	protected bool isDead;
 	protected Animator animator;
 
 	/// <summary>
@@ -53,6 +54,8 @@ public class Rock : MonoBehaviour, Damageable {
 		} }
 
 	protected void Die() {
+		if (isDead) return;
+		isDead = true;
 		GameObject death = Instantiate(deathPrefab, transform.position - Vector3.forward, Quaternion.identity) as GameObject;
 		Destroy(death.gameObject, 1.0f);
 

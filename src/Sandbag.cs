@@ -50,6 +50,7 @@ public class Sandbag : MonoBehaviour, Damageable
     [SerializeField] protected bool enemyFiresPlayerWeapon;
     protected Vector3 lastDamageVelocity;
     protected int _hp;
+    protected bool isDead;
     
     protected Animator animator;
 
@@ -119,7 +120,7 @@ public class Sandbag : MonoBehaviour, Damageable
     {
         get { return _hp; }
         // Every assignment that lands on zero calls Die, including the one in Start when
-        // startingHP is zero or less.
+        // startingHP is zero or less. Die acts only on the first.
         set
         {
             _hp = Mathf.Max(0, value);
@@ -130,6 +131,8 @@ public class Sandbag : MonoBehaviour, Damageable
 
     public void Die()
     {
+        if (isDead) return;
+        isDead = true;
         if (isDeathPrefabPooled)
         {
             Transform deathImpactInstance = PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);

@@ -182,6 +182,7 @@ public class Sidekick : MonoBehaviour, Damageable
   protected Vector3 lastDamageVelocity;
   protected Animator animator;
   protected int _hp;
+  protected bool isDead;
 
   /// <summary>
   /// Returns null when no sidekick instance exists, for example after it has been destroyed.
@@ -263,7 +264,7 @@ public class Sidekick : MonoBehaviour, Damageable
       }
 
       // HP is clamped at zero, and reaching zero calls Die. Setting 0 again on an already dead
-      // object would call Die a second time.
+      // object calls Die again, which acts only the first time.
       _hp = Mathf.Max(0, value);
 
       if (_hp == 0)
@@ -873,6 +874,8 @@ public class Sidekick : MonoBehaviour, Damageable
 
   protected void Die()
   {
+    if (isDead) return;
+    isDead = true;
     if (isDeathPrefabPooled)
     {
       Transform gameObject = PoolManager.Pools["Projectiles"].Spawn(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);

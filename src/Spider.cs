@@ -37,6 +37,7 @@ public class Spider : MonoBehaviour, Damageable {
 	
 	protected Vector3 lastDamageVelocity;
 	protected int _hp;
+	protected bool isDead;
 	protected Animator animator;
 
 	public void TakeDamage(Vector3 position, Vector3 velocity, int damageReceived) {
@@ -65,6 +66,8 @@ public class Spider : MonoBehaviour, Damageable {
 	/// destroyed.
 	/// </summary>
 	protected void Die() {
+		if (isDead) return;
+		isDead = true;
 		// Instantiate the hidden corpse
 		GameObject death = Instantiate(deathPrefab, transform.position - Vector3.forward, Quaternion.identity) as GameObject;
 		Destroy(death.gameObject, 1.0f);

@@ -28,13 +28,14 @@ public class BulletTests : GameTest
 	public void PlayerShotFliesHitsTheEnemyLeavesAWallEffectAndGoesBackToThePool()
 	{
 		Bullet prefab = Kit.With(Kit.BulletPrefab("Bullet", pooled: true), "hitWallFxPrefab", Kit.Prefab("WallHit"));
-		GenericEnemy enemy = null;
+		GenericEnemy enemy = null, tough = null;
 		Host.BuildScene(() =>
 		{
 			Kit.Camera();
 			Kit.Pool(prefab.gameObject);
 			Kit.With(Kit.Player(Vector3.zero), "bulletPrefab", prefab);
 			enemy = Kit.Enemy(new Vector3(0f, 4f, 0f));
+			tough = Kit.Enemy(new Vector3(5f, 4f, 0f), hp: 5);
 		});
 		Host.SetMousePosition(new Vector3(512f, 700f, 0f));
 		Host.SetMouseButton(0, true);
@@ -56,6 +57,12 @@ public class BulletTests : GameTest
 		Host.Step();
 		Assert.Same(shot, GameObject.Find("Bullet(Clone)").transform);
 		Assert.InRange(shot.position.y, 0.5f, 0.9f);
+
+		// One that survives enemy hits flies on through the enemy, hitting it once.
+		Bullet pierce = Placed(Kit.With(Kit.BulletPrefab("Pierce"), "bulletSurvivesEnemyHit", true), new Vector3(5f, 3f, 0f));
+		Host.Step(10);
+		Assert.Equal(4, Hp(tough));
+		Assert.True(pierce.transform.position.y > 4.5f);
 		NoErrors();
 	}
 
@@ -134,22 +141,26 @@ public class BulletTests : GameTest
 	{
 		Bullet lightning = Kit.With(Kit.BulletPrefab("Lightning", false, 0f), "isLightning", true);
 		GenericEnemy enemy = null;
-		Sandbag sandbag = null;
+		Sandbag[] sandbags = new Sandbag[2];
 		Host.BuildScene(() =>
 		{
 			enemy = Kit.Enemy(new Vector3(3f, 0f, 0f));
-			GameObject bag = new GameObject("Sandbag");
-			bag.tag = "Enemy";
-			bag.transform.position = new Vector3(-3f, 0f, 0f);
-			bag.AddComponent<Rigidbody>();
-			bag.AddComponent<SphereCollider>();
-			sandbag = Kit.With(bag.AddComponent<Sandbag>(), "startingHP", 2, "bloodPrefab", Kit.Prefab("Blood"));
 			Placed(lightning, new Vector3(3f, 0.5f, 0f));
-			Placed(lightning, new Vector3(-3f, 0.5f, 0f));
+			// One tagged as an enemy, one as a prop.
+			for (int i = 0; i < 2; i++)
+			{
+				GameObject bag = new GameObject("Sandbag");
+				bag.tag = i == 0 ? "Enemy" : "Prop";
+				bag.transform.position = new Vector3(-3f, 3f * i, 0f);
+				bag.AddComponent<Rigidbody>();
+				bag.AddComponent<SphereCollider>();
+				sandbags[i] = Kit.With(bag.AddComponent<Sandbag>(), "startingHP", 2, "bloodPrefab", Kit.Prefab("Blood"));
+				Placed(lightning, new Vector3(-3f, 3f * i + 0.5f, 0f));
+			}
 		});
 		Host.Step(3);
 		Assert.Equal(1, Hp(enemy));
-		Assert.Equal(1, Host.Get<int>(sandbag, "_hp"));
+		Assert.All(sandbags, bag => Assert.Equal(1, Host.Get<int>(bag, "_hp")));
 		NoErrors();
 	}
 
@@ -197,6 +208,10 @@ public class BulletTests : GameTest
 			GameObject damager = Kit.Child(player.gameObject, "Damager");
 			damager.AddComponent<SphereCollider>().radius = 1.5f;
 			damager.AddComponent<ColliderEnemyDamager>();
+			// A wall in its reach is touched too, and takes nothing.
+			GameObject wall = new GameObject("Wall");
+			wall.transform.position = new Vector3(0f, -1.8f, 0f);
+			wall.AddComponent<BoxCollider>();
 			ahead = Kit.Enemy(new Vector3(-6f, 9.5f, 0f));
 			beside = Kit.Enemy(new Vector3(3f, 0f, 0f));
 			aimed = (BulletUsedForTouchDamage)Object.Instantiate(touch, new Vector3(-6f, 0f, 0f), Quaternion.identity);

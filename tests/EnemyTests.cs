@@ -131,9 +131,9 @@ public class EnemyTests : GameTest
 	}
 
 	[Fact]
-	public void AWallOrTheDistanceLimitHidesThePlayerAndRockAndSpiderStandStill()
+	public void AWallOrTheDistanceLimitHidesThePlayerAndRockSpiderAndGhostStandStill()
 	{
-		MonoBehaviour rock = null, spider = null;
+		MonoBehaviour rock = null, spider = null, ghost = null;
 		Arena(() =>
 		{
 			Armed(V(5f, 0f), "Walled");
@@ -144,12 +144,14 @@ public class EnemyTests : GameTest
 			Wall(0f, -2.5f, 3f, 1f);
 			spider = Critter(typeof(Spider), V(5f, 5f));
 			Wall(2.5f, 2.5f, 1f, 1f);
+			ghost = Critter(typeof(Ghost), V(-5f, -5f));
+			Wall(-2.5f, -2.5f, 1f, 1f);
 		});
 		Host.StepSeconds(1.5f);
 		Assert.Empty(All("Walled"));
 		Assert.Empty(All("Far"));
 		Assert.Equal(2, All("Near").Length);
-		Assert.True(rock.rigidbody.velocity == Vector3.zero && spider.rigidbody.velocity == Vector3.zero);
+		Assert.True(rock.rigidbody.velocity == Vector3.zero && spider.rigidbody.velocity == Vector3.zero && ghost.rigidbody.velocity == Vector3.zero);
 		Assert.Empty(All("Spit"));
 	}
 
@@ -193,6 +195,8 @@ public class EnemyTests : GameTest
 		Assert.Equal(Color.white, enemy.GetComponent<SpriteRenderer>().color);
 		Assert.Equal(0.5f, meter.transform.localScale.x);
 
+		// The shot lands in the frame of the killing hit: it dies once.
+		enemy.TakeDamage(enemy.transform.position, Vector3.up, 1);
 		ShootUpAt(enemy);
 		Assert.True(enemy == null);
 		Assert.Single(All("Boom"));
@@ -331,6 +335,7 @@ public class EnemyTests : GameTest
 		Host.StepSeconds(0.1f);
 		Assert.Equal(Color.white, part.color);
 
+		bag.TakeDamage(bag.transform.position, Vector3.up, 1);
 		ShootUpAt(bag);
 		ShootUpAt(tough);
 		Assert.True(bag == null && tough != null);

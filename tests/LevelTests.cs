@@ -278,6 +278,13 @@ public class LevelTests : GameTest
 		Assert.True(died == null);
 		Assert.Equal(string.Empty, level.gameOverText.text);
 		Assert.Equal(3, Player.Current.HP);
+
+		// A level without the message's text meshes restarts all the same.
+		died = level;
+		level.gameOverText = level.gameOverTextDropShadow = null;
+		Player.Current.TakeDamage(Vector3.zero, Vector3.zero, 3);
+		Host.StepSeconds(3.5f);
+		Assert.True(died == null);
 		Assert.DoesNotContain(Host.Logs, l => l.StartsWith("Error: "));
 	}
 }
