@@ -85,8 +85,8 @@ public class DoorTouchToOpen : MonoBehaviour
 	
 	
 	/// <summary>
-	/// Only key numbers 1 to 4 are checked, each against inventory slot number minus one. The flag
-	/// is only ever set to true, never cleared.
+	/// Each key number is checked against inventory slot number minus one. The flag is only ever
+	/// set to true, never cleared.
 	/// </summary>
 	void DoesPlayerHaveTheRightKey()
 	{
@@ -103,6 +103,10 @@ public class DoorTouchToOpen : MonoBehaviour
 			playerHasTheRightKey = true;
 		}
 		else if((keyTypeRequiredIs == 1)&&(KeyInventory.myListOfKeyValues[0]))
+		{
+			playerHasTheRightKey = true;
+		}
+		else if((keyTypeRequiredIs > 4)&&(KeyInventory.myListOfKeyValues[keyTypeRequiredIs - 1]))
 		{
 			playerHasTheRightKey = true;
 		}

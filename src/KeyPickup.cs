@@ -89,7 +89,7 @@ public class KeyPickup : MonoBehaviour
 			}
 			else
 			{
-				KeyInventory.checkIfPlayerHasKeys(1);
+				KeyInventory.checkIfPlayerHasKeys(keyTypeIs);
 			}
 
 			Destroy(gameObject);

@@ -118,8 +118,11 @@ public class ShrapnelExplodeAfterSomeTime : MonoBehaviour
 		_activeInstances.Add(shrapnelInstance1);
 		_activeInstances.Add(shrapnelInstance2);
 		
-		// With killGameObject, OnDestroy then also destroys the instances just spawned.
+		// With killGameObject the instances just spawned are let go, so OnDestroy leaves them.
 		if (killGameObject)
+		{
+			_activeInstances.Clear();
 			Destroy(gameObject);
+		}
 	}
 }

@@ -75,13 +75,13 @@ public class Sidekick : MonoBehaviour, Damageable
 
   public static bool playerScaleEnabled = false;
   public static float lengthOfPlayerScaleInSeconds = 5f;
-  public static float secondsSincePlayerScaleBegan = 0f;
+  float secondsSincePlayerScaleBegan = 0f;
   public static float newPlayerScale = 1f;
   public static float defaultPlayerScale = 1f;
 
   public static bool changeWeaponEnabled = false;
   public static float lengthOfChangeWeaponInSeconds = 5f;
-  public static float secondsSinceChangeWeaponBegan = 0f;
+  float secondsSinceChangeWeaponBegan = 0f;
 
   private float nextFire = 0f;
   private float fireRate = 0.5f;
@@ -536,7 +536,8 @@ public class Sidekick : MonoBehaviour, Damageable
     lineRenderer.SetPosition(1, lineRenderer.transform.position + (transform.up * lineLength));
 
     // The sidekick always aims at the player's reticule, so it fires where the player aims.
-    transform.rotation = transform.GetLookAt2DRotation(Player.Current.ReticuleTransform.position);
+    if (Player.Current != null)
+      transform.rotation = transform.GetLookAt2DRotation(Player.Current.ReticuleTransform.position);
     
     if ((!isPrisoner) || sidekickHasBeenFreedByPlayerTouch)
     {
@@ -569,7 +570,8 @@ public class Sidekick : MonoBehaviour, Damageable
     secondsSinceLastDamage += Time.deltaTime;
 
     // Each power-up below is timed by this instance. On expiry it resets the shared static flags
-    // and durations, which affects every reader of those statics.
+    // and durations, which affects every reader of those statics; the other sidekicks then see the
+    // flag off and start their own timers afresh.
     if (rapidSpeedEnabled)
     {
       if (lengthOfRapidSpeedInSeconds > secondsSinceRapidSpeedBegan)
@@ -583,6 +585,10 @@ public class Sidekick : MonoBehaviour, Damageable
         lengthOfRapidSpeedInSeconds = 5f;
         secondsSinceRapidSpeedBegan = 0f;
       }
+    }
+    else
+    {
+      secondsSinceRapidSpeedBegan = 0f;
     }
 
     if (rapidFireEnabled)
@@ -598,6 +604,10 @@ public class Sidekick : MonoBehaviour, Damageable
         lengthOfRapidFireInSeconds = 5f;
         secondsSinceRapidFireBegan = 0f;
       }
+    }
+    else
+    {
+      secondsSinceRapidFireBegan = 0f;
     }
 
     if (invincibilityEnabled)
@@ -617,6 +627,10 @@ public class Sidekick : MonoBehaviour, Damageable
         lengthOfInvincibilityInSeconds = 0f;
         secondsSinceInvincibilityBegan = 0f;
       }
+    }
+    else
+    {
+      secondsSinceInvincibilityBegan = 0f;
     }
 
     if (playerScaleEnabled)
@@ -644,6 +658,11 @@ public class Sidekick : MonoBehaviour, Damageable
         secondsSincePlayerScaleBegan = 0f;
       }
     }
+    else if (secondsSincePlayerScaleBegan > 0f)
+    {
+      transform.localScale = new Vector3(defaultPlayerScale, defaultPlayerScale, defaultPlayerScale);
+      secondsSincePlayerScaleBegan = 0f;
+    }
 
     if (changeWeaponEnabled)
     {
@@ -660,6 +679,11 @@ public class Sidekick : MonoBehaviour, Damageable
         lengthOfChangeWeaponInSeconds = 0f;
         secondsSinceChangeWeaponBegan = 0f;
       }
+    }
+    else if (secondsSinceChangeWeaponBegan > 0f)
+    {
+      currentWeaponType = defaultWeaponType;
+      secondsSinceChangeWeaponBegan = 0f;
     }
 
     if (showHealthMeter)

@@ -3,11 +3,11 @@ using Xunit;
 
 public class KeyDoorTests : GameTest
 {
-	/// <summary>A KeyInventory showing four key icons: blue, green, red, yellow.</summary>
+	/// <summary>A KeyInventory showing five key icons: blue, green, red, yellow, key 5.</summary>
 	static GameObject[] Inventory()
 	{
 		GameObject go = new GameObject("Keys");
-		GameObject[] icons = new GameObject[4];
+		GameObject[] icons = new GameObject[5];
 		for (int i = 0; i < icons.Length; i++) icons[i] = Kit.Child(go, "Icon" + (i + 1));
 		Kit.With(go.AddComponent<KeyInventory>(), "keyList", icons);
 		return icons;
@@ -53,27 +53,29 @@ public class KeyDoorTests : GameTest
 			Key(KeyPickup.Keys.RedKey, 3f);
 			Key(KeyPickup.Keys.GreenKey, 6f);
 			Key(KeyPickup.Keys.RedKey, 9f);
+			Key(KeyPickup.Keys.Key05, 12f);
 		});
 		Host.Step();
 		Assert.All(icons, icon => Assert.False(icon.activeSelf));
-		foreach (float x in new[] { 3f, 6f, 9f })
+		foreach (float x in new[] { 3f, 6f, 9f, 12f })
 		{
 			player.transform.position = new Vector3(x, 0f, 0f);
 			Host.Step();
 		}
 		Assert.Null(GameObject.Find("RedKey"));
 		Assert.NotNull(GameObject.Find("KeySfx(Clone)"));
-		Assert.Equal(new[] { false, true, true, false }, KeyInventory.myListOfKeyValues);
-		Assert.True(icons[1].activeSelf && icons[2].activeSelf);
+		Assert.Equal(new[] { false, true, true, false, true }, KeyInventory.myListOfKeyValues);
+		Assert.True(icons[1].activeSelf && icons[2].activeSelf && icons[4].activeSelf);
 		Assert.Equal(Vector3.zero, icons[2].transform.localPosition);
 		Assert.Equal(new Vector3(0f, -45f, 0f), icons[1].transform.localPosition);
+		Assert.Equal(new Vector3(0f, -90f, 0f), icons[4].transform.localPosition);
 		// The second red key does not stack.
-		Assert.Equal(2, KeyInventory.numOfActiveKeys);
+		Assert.Equal(3, KeyInventory.numOfActiveKeys);
 
 		new GameObject("Reset").AddComponent<ResetTheThings>();
 		Host.Step();
 		Assert.All(icons, icon => Assert.False(icon.activeSelf));
-		Assert.Equal(new bool[4], KeyInventory.myListOfKeyValues);
+		Assert.Equal(new bool[5], KeyInventory.myListOfKeyValues);
 		Assert.Equal(0, KeyInventory.numOfActiveKeys);
 	}
 
@@ -104,16 +106,16 @@ public class KeyDoorTests : GameTest
 			Kit.Player(Vector3.zero);
 			Inventory();
 			door = Kit.With(Door(), "doorRequiresKey", true, "playAnimationOnOpen", true);
-			door.keyTypeRequiredToOpen = DoorTouchToOpen.Keys.RedKey;
+			door.keyTypeRequiredToOpen = DoorTouchToOpen.Keys.Key05;
 			door.gameObject.AddComponent<Animator>();
 		});
 		Host.Step();
-		KeyInventory.checkIfPlayerHasKeys(2);
+		KeyInventory.checkIfPlayerHasKeys(3);
 		Host.StepSeconds(2.1f);
 		Assert.Contains("The door is locked!", Host.Logs);
 		Assert.NotNull(door.collider);
 
-		KeyInventory.checkIfPlayerHasKeys(3);
+		KeyInventory.checkIfPlayerHasKeys(5);
 		Host.Step();
 		Assert.True(door.collider == null);
 		Assert.NotNull(door.GetComponent<SpriteRenderer>());

@@ -221,16 +221,19 @@ public class PlayerTests : GameTest
 	[Fact]
 	public void SidekickPowerUpsEndAfterTheirLengthToo()
 	{
-		Sidekick sidekick = null;
+		Sidekick[] sidekicks = new Sidekick[2];
 		Host.BuildScene(() =>
 		{
 			Kit.Camera();
 			Kit.Player(Vector3.zero);
-			GameObject go = new GameObject("Sidekick");
-			go.AddComponent<Rigidbody>();
-			go.AddComponent<Animator>();
-			sidekick = Kit.With(go.AddComponent<Sidekick>(), "startingHP", 3, "sidekickHasNoWeapons", true, "showHealthMeter", false,
-				"lineRenderer", Kit.Child(go, "Aim").AddComponent<LineRenderer>());
+			for (int i = 0; i < sidekicks.Length; i++)
+			{
+				GameObject go = new GameObject("Sidekick");
+				go.AddComponent<Rigidbody>();
+				go.AddComponent<Animator>();
+				sidekicks[i] = Kit.With(go.AddComponent<Sidekick>(), "startingHP", 3, "sidekickHasNoWeapons", true, "showHealthMeter", false,
+					"lineRenderer", Kit.Child(go, "Aim").AddComponent<LineRenderer>());
+			}
 			new GameObject("Shurikens").tag = "Damager";
 		});
 		Host.Step();
@@ -238,15 +241,21 @@ public class PlayerTests : GameTest
 		Sidekick.newPlayerScale = 2f;
 		Sidekick.lengthOfRapidSpeedInSeconds = Sidekick.lengthOfRapidFireInSeconds = Sidekick.lengthOfInvincibilityInSeconds = 1f;
 		Sidekick.lengthOfPlayerScaleInSeconds = Sidekick.lengthOfChangeWeaponInSeconds = 1f;
-		Host.Set(sidekick, "currentWeaponType", WeaponType.Shotgun);
+		foreach (Sidekick sidekick in sidekicks) Host.Set(sidekick, "currentWeaponType", WeaponType.Shotgun);
 		Host.StepSeconds(0.9f);
-		Assert.Equal(new Vector3(2f, 2f, 1f), sidekick.transform.localScale);
+		Assert.All(sidekicks, sidekick => Assert.Equal(new Vector3(2f, 2f, 1f), sidekick.transform.localScale));
 
 		Host.StepSeconds(0.2f);
 		Assert.False(Sidekick.rapidSpeedEnabled || Sidekick.rapidFireEnabled || Sidekick.invincibilityEnabled || Sidekick.playerScaleEnabled || Sidekick.changeWeaponEnabled);
-		Assert.Equal(Vector3.one, sidekick.transform.localScale);
-		Assert.Equal(WeaponType.Gun, Host.Get<WeaponType>(sidekick, "currentWeaponType"));
+		Assert.All(sidekicks, sidekick => Assert.Equal(Vector3.one, sidekick.transform.localScale));
+		Assert.All(sidekicks, sidekick => Assert.Equal(WeaponType.Gun, Host.Get<WeaponType>(sidekick, "currentWeaponType")));
 		Assert.Null(GameObject.FindWithTag("Damager"));
+
+		// Taken again, it runs its whole length for every sidekick.
+		Sidekick.rapidFireEnabled = true;
+		Sidekick.lengthOfRapidFireInSeconds = 1f;
+		Host.StepSeconds(0.9f);
+		Assert.True(Sidekick.rapidFireEnabled);
 	}
 
 	[Fact]

@@ -47,6 +47,13 @@ public class SidekickTests : GameTest
 	[Fact]
 	public void SidekickMovesWithTheStickAimsAtTheReticuleAndFiresPooledOrNot()
 	{
+		// With no player in the scene yet, a sidekick only waits.
+		Sidekick alone = null;
+		Host.BuildScene(() => alone = Make(Vector3.zero));
+		Host.Step();
+		Object.Destroy(alone.gameObject);
+		Host.Step();
+
 		Sidekick pooled = null, unpooled = null;
 		Host.BuildScene(() =>
 		{

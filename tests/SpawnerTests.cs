@@ -133,7 +133,7 @@ public class SpawnerTests : GameTest
 			GameObject go = new GameObject("Shrapnel");
 			go.AddComponent<SpriteRenderer>();
 			spawner = Kit.With(go.AddComponent<ShrapnelExplodeAfterSomeTime>(), "minDelayUntilSpawnerBecomesActive", 2f,
-				"maxDelayUntilSpawnerBecomesActive", 2f, "warnBlink", 1f, "myPrefabs1", burst.transform, "myPrefabs2", burst.transform);
+				"maxDelayUntilSpawnerBecomesActive", 2f, "warnBlink", 1f, "myPrefabs1", burst.transform, "myPrefabs2", Kit.Prefab("Shard", "Shard").transform);
 		});
 		SpriteRenderer sprite = spawner.GetComponent<SpriteRenderer>();
 		Host.StepSeconds(0.8f);
@@ -141,9 +141,10 @@ public class SpawnerTests : GameTest
 		Host.StepSeconds(0.2f);
 		Assert.True(LeastGreenOverFiveFrames(sprite) < 0.5f);
 
-		Host.StepSeconds(0.8f);
+		Host.StepSeconds(0.9f);
 		Assert.False(spawner);
-		Assert.Equal(4, All("Pellet").Length);
+		Assert.Equal(2, All("Pellet").Length);
+		Assert.Single(All("Shard"));
 	}
 
 	[Fact]
