@@ -42,6 +42,7 @@ public class CountEnemiesOnScene : MonoBehaviour {
 			if (numEnemiesOnSceneToWin>=numEnemiesOnScene)
 			{
 				StartCoroutine(LevelComplete());
+				startCountingEnemies = false;
 			}	
 		}
 		

@@ -42,7 +42,7 @@ public class FireShrapnel : MonoBehaviour
 		}
 		
 			// enemies fire a  bullet
-		bulletsToShoot = Random.Range(minBulletsToShoot, maxBulletsToShoot);
+		bulletsToShoot = Random.Range(minBulletsToShoot, maxBulletsToShoot + 1);
 		
 		// A single bullet or none fires nothing at all.
 		if(bulletsToShoot>1)

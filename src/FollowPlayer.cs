@@ -16,7 +16,8 @@ public class FollowPlayer : MonoBehaviour
 	void Update ()
 	{
 		// Copies the position exactly every frame with no smoothing or offset.
-		transform.position = findPlayer.transform.position;
+		if (findPlayer != null)
+			transform.position = findPlayer.transform.position;
 
 	}
 	

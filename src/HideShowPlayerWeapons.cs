@@ -93,10 +93,10 @@ public class HideShowPlayerWeapons : MonoBehaviour {
 			this.weaponLightning.gameObject.SetActive(true);
 			break;
 		case WeaponType.Knife: 
-			this.weaponKnife.gameObject.SetActive(true);
+			if (weaponKnife != null) this.weaponKnife.gameObject.SetActive(true);
 			break;
 		case WeaponType.Chainsaw: 
-			this.weaponChainsaw.gameObject.SetActive(true);
+			if (weaponChainsaw != null) this.weaponChainsaw.gameObject.SetActive(true);
 			break;
 
 		// A weapon type with no case leaves every weapon hidden and logs an error.

@@ -647,7 +647,7 @@ public class Player : MonoBehaviour, Damageable
         InputDevice device = InputManager.ActiveDevice;
 
         // Auto-select reticule mode depending on the active input device.
-        if (Input.GetAxis("Mouse X") > 0.2f || Input.GetAxis("Mouse Y") > 0.2f)
+        if (Mathf.Abs(Input.GetAxis("Mouse X")) > 0.2f || Mathf.Abs(Input.GetAxis("Mouse Y")) > 0.2f)
         {
             _reticuleMode = ReticuleMode.MouseInput;
         }
