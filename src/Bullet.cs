@@ -154,7 +154,7 @@ public class Bullet : MonoBehaviour
                     {
                         if (isWallFxPooled)
                         {
-                            Transform hitWallFx = PoolManager.Pools["Projectiles"].Spawn(hitWallFxPrefab, transform.position - Vector3.forward, Quaternion.identity); ;
+                            PoolManager.Pools["Projectiles"].Spawn(hitWallFxPrefab, transform.position - Vector3.forward, Quaternion.identity);
                         }
                         else
                         {
@@ -221,7 +221,7 @@ public class Bullet : MonoBehaviour
                     {
                         if (isGrenadeExplosionPooled)
                         {
-                            Transform grenadeExplode = PoolManager.Pools["Projectiles"].Spawn(grenadeExplodeAnimPrefab, transform.position - Vector3.forward, Quaternion.identity); ;
+                            PoolManager.Pools["Projectiles"].Spawn(grenadeExplodeAnimPrefab, transform.position - Vector3.forward, Quaternion.identity);
                         }
                         else
                         {
@@ -256,7 +256,7 @@ public class Bullet : MonoBehaviour
         {
             Sandbag tmpSandbag = collisionInfo.gameObject.GetComponent<Sandbag>();
 
-            if ((bool)tmpSandbag)
+            if (tmpSandbag)
             {
                 collisionInfo.gameObject.GetComponent<Sandbag>().TakeDamage(transform.position, collisionInfo.relativeVelocity, damageInflicted);
             }
@@ -311,7 +311,7 @@ public class Bullet : MonoBehaviour
         {
             Sandbag tmpSandbag = colliderInfo.gameObject.GetComponent<Sandbag>();
 
-            if ((bool)tmpSandbag)
+            if (tmpSandbag)
             {
                 colliderInfo.gameObject.GetComponent<Sandbag>().TakeDamage(transform.position, colliderInfo.rigidbody.velocity, damageInflicted);
             }
@@ -326,7 +326,7 @@ public class Bullet : MonoBehaviour
         {
             Sandbag tmpSandbag = colliderInfo.gameObject.GetComponent<Sandbag>();
 
-            if ((bool)tmpSandbag)
+            if (tmpSandbag)
             {
                 colliderInfo.gameObject.GetComponent<Sandbag>().TakeDamage(transform.position, colliderInfo.rigidbody.velocity, damageInflicted);
             }

@@ -33,7 +33,7 @@ public class FireShrapnel : MonoBehaviour
 			// add an explosion when firing
 		if(isExplodePrefabPooled)
 		{
-				Transform explodePrefabInstance = PoolManager.Pools["Projectiles"].Spawn(explodePrefab, transform.position,muzzle.rotation);
+				PoolManager.Pools["Projectiles"].Spawn(explodePrefab, transform.position,muzzle.rotation);
 
 		}
 		else

@@ -39,7 +39,7 @@ public class FireShrapnelDelay : MonoBehaviour
 			// add an explosion when firing
 		if(isExplodePrefabPooled)
 		{
-				Transform explodePrefabInstance = PoolManager.Pools["Projectiles"].Spawn(explodePrefab, transform.position,muzzle.rotation);
+				PoolManager.Pools["Projectiles"].Spawn(explodePrefab, transform.position,muzzle.rotation);
 
 		}
 		else

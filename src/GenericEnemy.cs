@@ -243,7 +243,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
         }
         else
         {
-            Transform Blood2 = PoolManager.Pools["Projectiles"].Spawn(bloodPrefab, position - Vector3.forward , transform.rotation); 
+            PoolManager.Pools["Projectiles"].Spawn(bloodPrefab, position - Vector3.forward , transform.rotation);
             
         }
 
@@ -256,7 +256,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
             }
             else
             {                
-                Transform soundAlarm2 = PoolManager.Pools["Projectiles"].Spawn(soundAlarmPrefab, transform.position, Quaternion.identity); 
+                PoolManager.Pools["Projectiles"].Spawn(soundAlarmPrefab, transform.position, Quaternion.identity);
                 
             }
         }
@@ -366,7 +366,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
         }
         else
         {
-            Transform Boom2 = PoolManager.Pools["Projectiles"].Spawn(deathPrefab, transform.position - Vector3.forward, Quaternion.identity); 
+            PoolManager.Pools["Projectiles"].Spawn(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);
         }
 
         if (addToKillTotalOnDeath == true)
@@ -385,12 +385,12 @@ public class GenericEnemy : MonoBehaviour, Damageable
             {
                 if (isDropItemDeathPrefabPooled != true)
                 {
-                    GameObject MyDropItem = (GameObject)Instantiate(dropItemOnDeathPrefab, transform.position - Vector3.forward, Quaternion.identity);                    
+                    Instantiate(dropItemOnDeathPrefab, transform.position - Vector3.forward, Quaternion.identity);
                 }
                 else
                 {                                    
                     
-                    Transform MyDropItem2 = PoolManager.Pools["Projectiles"].Spawn(dropItemOnDeathPrefab, transform.position - Vector3.forward, Quaternion.identity); 
+                    PoolManager.Pools["Projectiles"].Spawn(dropItemOnDeathPrefab, transform.position - Vector3.forward, Quaternion.identity);
                     
 
                 }
@@ -703,7 +703,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                     // "Projectiles" pool. That pool must have a prefab registered
                                     // under exactly this bullet prefab's name.
                                     Transform enemyBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[gunBulletPrefab.name];
-                                    Transform enemyBulletInstance = PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                                    PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                                 }
                                 
                                 break;
@@ -718,7 +718,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform myMachineGunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[machineGunBulletPrefab.name];
-                                    Transform myMachineGunBulletInstance = PoolManager.Pools["Projectiles"].Spawn(myMachineGunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                                    PoolManager.Pools["Projectiles"].Spawn(myMachineGunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                                     
                                 }
                                 break;
@@ -734,7 +734,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform myShotgunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-                                    Transform myShotgunBulletInstance = PoolManager.Pools["Projectiles"].Spawn(myShotgunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                                    PoolManager.Pools["Projectiles"].Spawn(myShotgunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                                     
                                 }
                                 break;
@@ -750,7 +750,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform mySuperShotgunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name];
-                                    Transform mySuperShotgunBulletInstance = PoolManager.Pools["Projectiles"].Spawn(mySuperShotgunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                                    PoolManager.Pools["Projectiles"].Spawn(mySuperShotgunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                                     
                                 }
                                 break;
@@ -766,7 +766,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform myRocketLauncherBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[rocketLauncherBulletPrefab.name];
-                                    Transform myRocketLauncherBulletInstance = PoolManager.Pools["Projectiles"].Spawn(myRocketLauncherBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                                    PoolManager.Pools["Projectiles"].Spawn(myRocketLauncherBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                                     
                                 }
                                 break;
@@ -782,7 +782,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform myKnifeBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[knifeBulletPrefab.name];
-                                    Transform myKnifeBulletInstance = PoolManager.Pools["Projectiles"].Spawn(myKnifeBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                                    PoolManager.Pools["Projectiles"].Spawn(myKnifeBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                                     
                                 }
                                 break;
@@ -798,7 +798,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform myChainsawBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[chainsawBulletPrefab.name];
-                                    Transform myChainsawBulletInstance = PoolManager.Pools["Projectiles"].Spawn(myChainsawBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                                    PoolManager.Pools["Projectiles"].Spawn(myChainsawBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                                     
                                 }
                                 break;
@@ -833,7 +833,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform myFlamethrowerBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[flamethrowerBulletPrefab.name];
-                                    Transform myFlamethrowerBulletInstance = PoolManager.Pools["Projectiles"].Spawn(myFlamethrowerBulletPrefab, bulletSpawnPoint.position, arcSpreadFlamethrower);
+                                    PoolManager.Pools["Projectiles"].Spawn(myFlamethrowerBulletPrefab, bulletSpawnPoint.position, arcSpreadFlamethrower);
                                     
                                 }
                                 break;
@@ -851,7 +851,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform myGrenadeBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[grenadeBulletPrefab.name];
-                                    Transform myGrenadeBulletInstance = PoolManager.Pools["Projectiles"].Spawn(myGrenadeBulletPrefab, bulletSpawnPoint.position, arcSpreadGrenade);
+                                    PoolManager.Pools["Projectiles"].Spawn(myGrenadeBulletPrefab, bulletSpawnPoint.position, arcSpreadGrenade);
                                     
                                 }
                                 break;
@@ -869,7 +869,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                                 else
                                 {
                                     Transform myLightningBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[lightningBulletPrefab.name];
-                                    Transform myLightningBulletInstance = PoolManager.Pools["Projectiles"].Spawn(myLightningBulletPrefab, bulletSpawnPoint.position, arcSpreadLightning);
+                                    PoolManager.Pools["Projectiles"].Spawn(myLightningBulletPrefab, bulletSpawnPoint.position, arcSpreadLightning);
                                     
                                 }
                                 break;
@@ -893,10 +893,10 @@ public class GenericEnemy : MonoBehaviour, Damageable
                             else
                             {
                                 Transform enemyBulletPrefabLeft = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-                                Transform enemyBulletInstanceLeft = PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabLeft, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
+                                PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabLeft, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
                                 
                                 Transform enemyBulletPrefabRight = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-                                Transform enemyBulletInstanceRight = PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabRight, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
+                                PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabRight, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
                             }
                         }
                         // The super shotgun adds four pellets to the centre one, giving five. All
@@ -914,16 +914,16 @@ public class GenericEnemy : MonoBehaviour, Damageable
                             else
                             {
                                 Transform enemyBulletPrefabLeft = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name];
-                                Transform enemyBulletInstanceLeft = PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabLeft, bulletSpawnPointLeft.position, bulletSpawnPointLeft.rotation);
+                                PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabLeft, bulletSpawnPointLeft.position, bulletSpawnPointLeft.rotation);
                                 
                                 Transform enemyBulletPrefabLeftCenter = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name];
-                                Transform enemyBulletInstanceLeftCenter = PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabLeftCenter, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
+                                PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabLeftCenter, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
                                 
                                 Transform enemyBulletPrefabRightCenter = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name];
-                                Transform enemyBulletInstanceRightCenter = PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabRightCenter, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
+                                PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabRightCenter, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
                                 
                                 Transform enemyBulletPrefabRight = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name];
-                                Transform enemyBulletInstanceRight = PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabRight, bulletSpawnPointRight.position, bulletSpawnPointRight.rotation);
+                                PoolManager.Pools["Projectiles"].Spawn(enemyBulletPrefabRight, bulletSpawnPointRight.position, bulletSpawnPointRight.rotation);
                             }
                         }
 
@@ -1159,12 +1159,12 @@ public class GenericEnemy : MonoBehaviour, Damageable
             {
                 if (isDropItemPrefabPooled == false)
                 {	
-                    GameObject secondsItemDrop = (GameObject)Instantiate(dropItemAfterSomeTimePrefab, transform.position - Vector3.forward, Quaternion.identity);            
+                    Instantiate(dropItemAfterSomeTimePrefab, transform.position - Vector3.forward, Quaternion.identity);
                 }
                 else
                 {
 
-                    Transform pooledSecondsItemDrop = PoolManager.Pools["Projectiles"].Spawn(dropItemAfterSomeTimePrefab, transform.position - Vector3.forward, Quaternion.identity); 
+                    PoolManager.Pools["Projectiles"].Spawn(dropItemAfterSomeTimePrefab, transform.position - Vector3.forward, Quaternion.identity);
 
                 }
                 secondsSinceLastItemDrop = 0f; // So we dont have both items deadbody with Item and Item drop at same time, we add this

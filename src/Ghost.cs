@@ -87,7 +87,6 @@ public class Ghost : MonoBehaviour, Damageable {
 	protected void FacePlayer() {
 		Quaternion lookAtRotation = transform.GetLookAt2DRotation(Player.Current.transform.position);
 		
-		float angle = Quaternion.Angle(lookAtRotation, transform.rotation);
 		// Turns at most turnRate degrees per second toward the player.
 		transform.rotation = Quaternion.RotateTowards(transform.rotation, lookAtRotation, turnRate * Time.deltaTime);
 	}

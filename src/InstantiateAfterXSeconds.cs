@@ -27,7 +27,7 @@ public class InstantiateAfterXSeconds : MonoBehaviour {
 			// PoolManager.
 			if (isAfterDeathPrefabPooled) {
 				// spawn with pool
-				Transform explodePrefabInstance = PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(afterDeathPrefab,transform.position-Vector3.forward,Quaternion.identity);
+				PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(afterDeathPrefab,transform.position-Vector3.forward,Quaternion.identity);
 			} else {
 				// do our normal instantiate
 				Instantiate(afterDeathPrefab,transform.position-Vector3.forward,Quaternion.identity);

@@ -224,7 +224,7 @@ public class Player : MonoBehaviour, Damageable
         {
 	        if(isBloodPrefabPooled)
 	        {
-	            Transform blood = PoolManager.Pools["Projectiles"].Spawn(bloodPrefab, bloodSpawnPoint.position, bloodSpawnPoint.rotation);
+	            PoolManager.Pools["Projectiles"].Spawn(bloodPrefab, bloodSpawnPoint.position, bloodSpawnPoint.rotation);
 	        }
 	        else
 	        {
@@ -318,7 +318,7 @@ public class Player : MonoBehaviour, Damageable
 	    {
 		    stopDoingThis = true;
 	        Debug.Log("------------------DIED!");
-	        GameObject prefab = (GameObject)GameObject.Instantiate(deathPrefab, (transform.position - Vector3.forward), Quaternion.identity);
+	        GameObject.Instantiate(deathPrefab, (transform.position - Vector3.forward), Quaternion.identity);
 	        CameraController.AddScreenShakeOverTime(0.5f, 1f);
 	        foreach(SpriteRenderer renderer in GetComponentsInChildren<SpriteRenderer>())
 	        {
@@ -438,7 +438,7 @@ public class Player : MonoBehaviour, Damageable
 	    {
 	        // Under the speed power-up, velocity scales with adjustableSpeedRate. The Run
 	        // animation plays even while the stick is idle.
-	        rigidbody.velocity = (Vector3)(direction * moveSpeed * adjustableSpeedRate);
+	        rigidbody.velocity = direction * moveSpeed * adjustableSpeedRate;
 	        rigidbody.angularVelocity = Vector3.zero;
 	
 	        animator.SetBool(AnimatorPropertyKeys.Moving, direction.magnitude != 0);
@@ -453,7 +453,7 @@ public class Player : MonoBehaviour, Damageable
 	        // Update the rigidbody velocity.
 	        if(direction.magnitude != 0)
 	        {
-                rigidbody.velocity = (Vector3)(direction * moveSpeed);
+                rigidbody.velocity = direction * moveSpeed;
                 rigidbody.angularVelocity = Vector3.zero;
 
                 animator.SetBool(AnimatorPropertyKeys.Moving, direction.magnitude != 0);
@@ -465,7 +465,7 @@ public class Player : MonoBehaviour, Damageable
 	        }
 	        else
 	        {
-	            rigidbody.velocity = (Vector3)(direction * moveSpeed);
+	            rigidbody.velocity = direction * moveSpeed;
                 rigidbody.angularVelocity = Vector3.zero;
 	            animator.SetBool(AnimatorPropertyKeys.Moving, direction.magnitude != 0);
                 if(device.Action1.IsPressed || device.LeftTrigger.IsPressed || device.RightTrigger)
@@ -734,7 +734,7 @@ public class Player : MonoBehaviour, Damageable
                 // Pooled weapons look their prefab up by name in the Projectiles pool, so each
                 // bullet prefab must be registered there under the same name.
                 Transform prefab = PoolManager.Pools["Projectiles"].prefabs[bulletPrefab.name];
-                Transform bullet = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                 break;
             }
             
@@ -743,7 +743,7 @@ public class Player : MonoBehaviour, Damageable
                 machineGunFireSFX.Play();
                 CameraController.AddScreenShake(transform.up * machineGunKickBack);
                 Transform prefab = PoolManager.Pools["Projectiles"].prefabs[machineGunBulletPrefab.name];
-                Transform bullet = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                 break;
             }
             
@@ -752,7 +752,7 @@ public class Player : MonoBehaviour, Damageable
                 shotgunFireSFX.Play();
                 CameraController.AddScreenShake(transform.up * shotgunKickBack);
                 Transform prefab = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-                Transform bullet = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                 break;
             }
             
@@ -761,7 +761,7 @@ public class Player : MonoBehaviour, Damageable
                 superShotgunFireSFX.Play();
                 CameraController.AddScreenShake(transform.up * superShotgunKickBack);
                 Transform prefab = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name];
-                Transform bullet = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                 break;
             }
             
@@ -770,7 +770,7 @@ public class Player : MonoBehaviour, Damageable
                 rocketLauncherFireSFX.Play();
                 CameraController.AddScreenShake(transform.up * rocketLauncherKickBack);
                 Transform prefab = PoolManager.Pools["Projectiles"].prefabs[rocketLauncherBulletPrefab.name];
-                Transform bullet = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+                PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
                 break;
             }
             
@@ -813,7 +813,7 @@ public class Player : MonoBehaviour, Damageable
                 Quaternion flameRotation = Quaternion.Euler( 0f, 0f, UnityEngine.Random.Range(-flameArc, flameArc) );
                 Quaternion direction = bulletSpawnPoint.rotation * flameRotation;
                 Transform prefab = PoolManager.Pools["Projectiles"].prefabs[flamethrowerBulletPrefab.name];
-                Transform bullet = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, direction);
+                PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, direction);
                 break;
             }
 
@@ -824,7 +824,7 @@ public class Player : MonoBehaviour, Damageable
                 Quaternion grenadeRotation = Quaternion.Euler( 0f, 0f, UnityEngine.Random.Range(-grenadeArc, grenadeArc) );
                 Quaternion direction = bulletSpawnPoint.rotation * grenadeRotation;
                 Transform prefab = PoolManager.Pools["Projectiles"].prefabs[grenadeBulletPrefab.name];
-                Transform bullet = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, direction);
+                PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPoint.position, direction);
                 break;
             }
             
@@ -835,7 +835,7 @@ public class Player : MonoBehaviour, Damageable
                 Quaternion ligDirection = bulletSpawnPoint.rotation * lightningRotation;
                 
                 Transform weaponPre = PoolManager.Pools["Projectiles"].prefabs[lightningBulletPrefab.name];
-                Transform weaponBullet = PoolManager.Pools["Projectiles"].Spawn(weaponPre, bulletSpawnPoint.position, ligDirection);
+                PoolManager.Pools["Projectiles"].Spawn(weaponPre, bulletSpawnPoint.position, ligDirection);
                 break;
         }
 
@@ -845,9 +845,9 @@ public class Player : MonoBehaviour, Damageable
 		    // The shotgun adds two pellets beside the centre one spawned in the switch, giving
 		    // three in total.
 		    Transform prefab = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-		    Transform bulletLeftCenter = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
+		    PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
 		    Transform prefab1 = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-		    Transform bulletRightCenter = PoolManager.Pools["Projectiles"].Spawn(prefab1, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
+		    PoolManager.Pools["Projectiles"].Spawn(prefab1, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
 		}
         
         // Handle quad shot special
@@ -856,13 +856,13 @@ public class Player : MonoBehaviour, Damageable
 		    // The super shotgun adds four shotgun pellets from the outer and inner side points on
 		    // top of its own centre shot, giving five in total.
 		    Transform prefab = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-		    Transform bulletLeft = PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPointLeft.position, bulletSpawnPointLeft.rotation);
+		    PoolManager.Pools["Projectiles"].Spawn(prefab, bulletSpawnPointLeft.position, bulletSpawnPointLeft.rotation);
 		    Transform prefab1 = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-		    Transform bulletLeftCenter = PoolManager.Pools["Projectiles"].Spawn(prefab1, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
+		    PoolManager.Pools["Projectiles"].Spawn(prefab1, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
 		    Transform prefab2 = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-		    Transform bulletRightCenter = PoolManager.Pools["Projectiles"].Spawn(prefab2, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
+		    PoolManager.Pools["Projectiles"].Spawn(prefab2, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
 			Transform prefab3 = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name];
-			Transform bulletRight = PoolManager.Pools["Projectiles"].Spawn(prefab3, bulletSpawnPointRight.position, bulletSpawnPointRight.rotation);
+			PoolManager.Pools["Projectiles"].Spawn(prefab3, bulletSpawnPointRight.position, bulletSpawnPointRight.rotation);
 		}
     }
 

@@ -90,7 +90,6 @@ public class Rock : MonoBehaviour, Damageable {
 	protected void FacePlayer() {
 		Quaternion lookAtRotation = transform.GetLookAt2DRotation(Player.Current.transform.position);
 		
-		float angle = Quaternion.Angle(lookAtRotation, transform.rotation);
 		transform.rotation = Quaternion.RotateTowards(transform.rotation, lookAtRotation, turnRate * Time.deltaTime);
 	}
 

@@ -60,7 +60,7 @@ public class Sandbag : MonoBehaviour, Damageable
         {
             // Blood is spawned one unit toward the camera (minus Z) so it draws in front of the
             // body.
-            Transform bloodImpactInstance = PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(bloodPrefab, position - Vector3.forward, Quaternion.identity);
+            PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(bloodPrefab, position - Vector3.forward, Quaternion.identity);
         }
         else
         {
@@ -135,7 +135,7 @@ public class Sandbag : MonoBehaviour, Damageable
         isDead = true;
         if (isDeathPrefabPooled)
         {
-            Transform deathImpactInstance = PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);
+            PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);
         }
         else
         {
@@ -151,11 +151,11 @@ public class Sandbag : MonoBehaviour, Damageable
             {
                 if (isDropItemDeathPrefabPooled)
                 {
-                    Transform dropItem = PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(dropItemOnDeathPrefab, transform.position - Vector3.forward, Quaternion.identity);
+                    PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(dropItemOnDeathPrefab, transform.position - Vector3.forward, Quaternion.identity);
                 }
                 else
                 {
-                    GameObject dropItem = (GameObject) Instantiate(dropItemOnDeathPrefab, transform.position - Vector3.forward, Quaternion.identity);
+                    Instantiate(dropItemOnDeathPrefab, transform.position - Vector3.forward, Quaternion.identity);
                 }
 
                 secondsSinceLastItemDrop = 0;
@@ -253,11 +253,11 @@ public class Sandbag : MonoBehaviour, Damageable
             {
                 if (isDropItemPrefabPooled)
                 {
-                    Transform dropItemAfterSomeTimeInstance = PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(dropItemAfterSomeTimePrefab, transform.position - Vector3.forward, Quaternion.identity);
+                    PathologicalGames.PoolManager.Pools["Projectiles"].Spawn(dropItemAfterSomeTimePrefab, transform.position - Vector3.forward, Quaternion.identity);
                 }
                 else
                 {
-                    GameObject dropItemAfterSomeTimeInstance = (GameObject)Instantiate(dropItemAfterSomeTimePrefab, transform.position - Vector3.forward, Quaternion.identity);
+                    Instantiate(dropItemAfterSomeTimePrefab, transform.position - Vector3.forward, Quaternion.identity);
                 }
 
                 secondsSinceLastItemDrop = 0;

@@ -209,7 +209,7 @@ public class Sidekick : MonoBehaviour, Damageable
       if (isBloodPrefabPooled)
       {
         // The blood is spawned one unit toward negative Z so it draws in front of the sprites.
-        Transform gameObject = PoolManager.Pools["Projectiles"].Spawn(bloodPrefab, position - Vector3.forward, Quaternion.identity);
+        PoolManager.Pools["Projectiles"].Spawn(bloodPrefab, position - Vector3.forward, Quaternion.identity);
       }
       else
       {
@@ -724,7 +724,7 @@ public class Sidekick : MonoBehaviour, Damageable
           // while rocket, flame, grenade and lightning prefabs are looked up by their plain name.
           // Renaming a prefab requires the pool entry to match.
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[bulletPrefab.name + " (Pooled)"];
-          Transform currentBullet = PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+          PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
         }
         else
         {
@@ -737,7 +737,7 @@ public class Sidekick : MonoBehaviour, Damageable
         if (isBulletPrefabsPooled)
         {
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[machineGunBulletPrefab.name + " (Pooled)"];
-          Transform currentBullet = PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+          PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
         }
         else
         {
@@ -750,7 +750,7 @@ public class Sidekick : MonoBehaviour, Damageable
         if (isBulletPrefabsPooled)
         {
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name + " (Pooled)"];
-          Transform currentBullet = PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+          PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
         }
         else
         {
@@ -763,7 +763,7 @@ public class Sidekick : MonoBehaviour, Damageable
         if (isBulletPrefabsPooled)
         {
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
-          Transform currentBullet = PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+          PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
         }
         else
         {
@@ -776,7 +776,7 @@ public class Sidekick : MonoBehaviour, Damageable
         if (isBulletPrefabsPooled)
         {
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[rocketLauncherBulletPrefab.name];
-          Transform currentBullet = PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
+          PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, bulletSpawnPoint.rotation);
         }
         else
         {
@@ -807,7 +807,7 @@ public class Sidekick : MonoBehaviour, Damageable
         if (isBulletPrefabsPooled)
         {
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[flamethrowerBulletPrefab.name];
-          Transform currentBullet = PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, weaponSpraySpawnRotation);
+          PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, weaponSpraySpawnRotation);
         }
         else
         {
@@ -822,7 +822,7 @@ public class Sidekick : MonoBehaviour, Damageable
         if (isBulletPrefabsPooled)
         {
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[grenadeBulletPrefab.name];
-          Transform currentBullet = PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, weaponSpawnRotation);
+          PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, weaponSpawnRotation);
         }
         else
         {
@@ -837,7 +837,7 @@ public class Sidekick : MonoBehaviour, Damageable
         if (isBulletPrefabsPooled)
         {
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[lightningBulletPrefab.name];
-          Transform currentBullet = PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, lightningSpawnRotation);
+          PoolManager.Pools["Projectiles"].Spawn(gunBulletPrefab, bulletSpawnPoint.position, lightningSpawnRotation);
         }
         else
         {
@@ -855,10 +855,10 @@ public class Sidekick : MonoBehaviour, Damageable
       if (isBulletPrefabsPooled)
       {
         Transform newGunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name + " (Pooled)"];
-        Transform newCurrentBullet = PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
+        PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
 
         Transform newCurrentBullet2 = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name + " (Pooled)"];
-        Transform newCurrentBullet22 = PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet2, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
+        PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet2, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
       }
       else
       {
@@ -874,16 +874,16 @@ public class Sidekick : MonoBehaviour, Damageable
       if (isBulletPrefabsPooled)
       {
         Transform newGunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
-        Transform newCurrentBullet = PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab, bulletSpawnPointLeft.position, bulletSpawnPointLeft.rotation);
+        PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab, bulletSpawnPointLeft.position, bulletSpawnPointLeft.rotation);
 
         Transform newCurrentBullet2 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
-        Transform newCurrentBullet22 = PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet2, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
+        PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet2, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
 
         Transform newCurrentBullet23 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
-        Transform newCurrentBullet222 = PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet23, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
+        PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet23, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
 
         Transform newCurrentBullet3 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
-        Transform newCurrentBullet2222 = PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet3, bulletSpawnPointRight.position, bulletSpawnPointRight.rotation);
+        PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet3, bulletSpawnPointRight.position, bulletSpawnPointRight.rotation);
       }
       else
       {
@@ -902,7 +902,7 @@ public class Sidekick : MonoBehaviour, Damageable
     isDead = true;
     if (isDeathPrefabPooled)
     {
-      Transform gameObject = PoolManager.Pools["Projectiles"].Spawn(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);
+      PoolManager.Pools["Projectiles"].Spawn(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);
     }
     else
     {
