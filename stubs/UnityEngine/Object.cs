@@ -181,9 +181,3 @@ namespace UnityEngine.Serialization
 		public FormerlySerializedAsAttribute(string oldName) { }
 	}
 }
-
-namespace UnityEngine.Rendering
-{
-	// The scripts name this namespace without using anything from it.
-	internal static class NamespaceMarker { }
-}
