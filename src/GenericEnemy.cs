@@ -589,25 +589,24 @@ public class GenericEnemy : MonoBehaviour, Damageable
 			if (canSeePlayer)
             {
 
-                Vector3 targetPosition = transform.position;
+                Vector3 toPlayer = transform.position;
                 if (Player.Current != null)
                 {
-                    targetPosition = Player.Current.transform.position - transform.position;
+                    toPlayer = Player.Current.transform.position - transform.position;
                 }
                 Vector3 dir = ((Vector3)UnityEngine.Random.insideUnitCircle + transform.up).normalized;
 
                 if (isEnemyAggressive == true)
                 {
                     // Subtracting the negated offset adds it, so the direction points toward the
-                    // player plus up to one unit of random jitter. targetPosition here is the
-                    // offset from this enemy, not a world position.
-                    dir = ((Vector3)UnityEngine.Random.insideUnitCircle - targetPosition * -1).normalized;
+                    // player plus up to one unit of random jitter.
+                    dir = ((Vector3)UnityEngine.Random.insideUnitCircle - toPlayer * -1).normalized;
                 }
                 else if (isEnemyDefensive == true)
                 {
                     // This points away from the player. The offset is doubled so the jitter, at
                     // most one unit, barely bends the retreat.
-                    dir = ((Vector3)UnityEngine.Random.insideUnitCircle - targetPosition * 2).normalized;
+                    dir = ((Vector3)UnityEngine.Random.insideUnitCircle - toPlayer * 2).normalized;
                 }
                 else
                 {
@@ -1055,7 +1054,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
                 else
                 {
                     //Point and move in random direction ignoring things.
-                    FixedUpdate_WhilstUnderPlayerControl();
+                    FixedUpdate_WhilstRoaming();
                 }
 
             }
@@ -1073,7 +1072,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
         Vector3 targetPosition = _pathToPlayer[0];
 
         // A waypoint counts as reached within 3 units. Reaching the last one ends navigation, and
-        // the random roaming in FixedUpdate_WhilstUnderPlayerControl takes over again.
+        // the random roaming in FixedUpdate_WhilstRoaming takes over again.
         if (Vector3.Distance(myPosition, targetPosition) < 3f)
         {
             _pathToPlayer.RemoveAt(0);
@@ -1091,7 +1090,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
         _rigidbody.velocity = dir * navigatingToPlayerSpeed;
     }
 
-    private void FixedUpdate_WhilstUnderPlayerControl()
+    private void FixedUpdate_WhilstRoaming()
     {
         if (Player.Current == null) { return; }
 

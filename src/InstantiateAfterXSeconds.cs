@@ -12,14 +12,14 @@ public class InstantiateAfterXSeconds : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		StartCoroutine(Example());
+		StartCoroutine(InstantiateAfterDelay());
 	}
 
 	/// <summary>
 	/// Waits afterXSeconds, then spawns the prefab one unit toward the camera on z so it draws in
 	/// front of this object.
 	/// </summary>
-	IEnumerator Example() {
+	IEnumerator InstantiateAfterDelay() {
 		yield return new WaitForSeconds(afterXSeconds);
 		
 		if (afterDeathPrefab != null) {

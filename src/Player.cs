@@ -795,8 +795,8 @@ public class Player : MonoBehaviour, Damageable
                 // overlapping plays.
                 if(fireRate < 0.1)
                 {
-                    float oneHandred = UnityEngine.Random.Range(0.0f, 0.1f);
-                    if(oneHandred < fireRate)
+                    float shouldPlaySoundRandom = UnityEngine.Random.Range(0.0f, 0.1f);
+                    if(shouldPlaySoundRandom < fireRate)
                     {
                         flamethrowerFireSFX.Play();
                     }

@@ -177,18 +177,18 @@ public class Sandbag : MonoBehaviour, Damageable
                         // Unparenting keeps the part alive after Destroy(gameObject) removes this
                         // object and its remaining children.
                         sr.transform.parent = null;
-                        SphereCollider collider = (SphereCollider)sr.gameObject.AddComponent(typeof(SphereCollider));
-                        collider.radius = radiusOfTheDeadBodyPartsCollider;
-                        Rigidbody s = (Rigidbody)sr.gameObject.AddComponent(typeof(Rigidbody));
-                        s.gameObject.layer = LayerMask.NameToLayer("Brass");
-                        s.angularDrag = 1;
-                        s.drag = dragOnBodyParts;
+                        SphereCollider partCollider = (SphereCollider)sr.gameObject.AddComponent(typeof(SphereCollider));
+                        partCollider.radius = radiusOfTheDeadBodyPartsCollider;
+                        Rigidbody partBody = (Rigidbody)sr.gameObject.AddComponent(typeof(Rigidbody));
+                        partBody.gameObject.layer = LayerMask.NameToLayer("Brass");
+                        partBody.angularDrag = 1;
+                        partBody.drag = dragOnBodyParts;
                         // Locking Z and rotation keeps the flying parts on the 2D plane.
-                        s.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionZ;
+                        partBody.constraints = RigidbodyConstraints.FreezeRotation | RigidbodyConstraints.FreezePositionZ;
                         
                         // A random push plus ten times the last hit velocity, so parts burst
                         // outward but mostly travel with the blow.
-                        s.AddForce(Random.onUnitSphere * -10 + lastDamageVelocity * 10);
+                        partBody.AddForce(Random.onUnitSphere * -10 + lastDamageVelocity * 10);
                      
                         if (!dontMakeExplodedPartsRed)
                         {

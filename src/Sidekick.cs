@@ -213,8 +213,8 @@ public class Sidekick : MonoBehaviour, Damageable
       }
       else
       {
-        GameObject gameObject = (GameObject)Instantiate(bloodPrefab, position - Vector3.forward, Quaternion.identity);
-        Destroy(gameObject.gameObject, 1f);
+        GameObject blood = (GameObject)Instantiate(bloodPrefab, position - Vector3.forward, Quaternion.identity);
+        Destroy(blood.gameObject, 1f);
       }
 
       // The velocity of the last hit is kept so that Die can throw body parts in the direction of
@@ -427,12 +427,12 @@ public class Sidekick : MonoBehaviour, Damageable
       return;
     }
 
-    var playerPosition = transform.position;
+    var sidekickPosition = transform.position;
     var waypoint = _pathToPlayer[0];
 
     // A waypoint counts as reached within 3 units. When the last one is consumed, navigation ends
     // and control returns to the player-controlled branch on the next physics step.
-    if (Vector3.Distance(playerPosition, waypoint) < 3f)
+    if (Vector3.Distance(sidekickPosition, waypoint) < 3f)
     {
       _pathToPlayer.RemoveAt(0);
       if (_pathToPlayer.Count == 0)
@@ -446,13 +446,13 @@ public class Sidekick : MonoBehaviour, Damageable
 
     // If the sidekick has ended up inside solid tiles, it jumps to the player rather than trying
     // to steer out along the path.
-    if (Pathfinder.IsPointSolid(playerPosition))
+    if (Pathfinder.IsPointSolid(sidekickPosition))
     {
       TeleportToPlayer();
       return;
     }
 
-    var direction = (waypoint - playerPosition).normalized;
+    var direction = (waypoint - sidekickPosition).normalized;
 
     _rigidbody.angularVelocity = Vector3.zero;
     // Velocity is set every physics step rather than adding force, so speed stays at
@@ -462,7 +462,7 @@ public class Sidekick : MonoBehaviour, Damageable
     // Stick input only cancels navigation once the sidekick is within
     // interruptNavigatingToPlayerWithinRange of the player. Further out, the path is followed even
     // while the player is moving the stick.
-    if (Vector3.Distance(playerPosition, Player.Current.transform.position) <= interruptNavigatingToPlayerWithinRange)
+    if (Vector3.Distance(sidekickPosition, Player.Current.transform.position) <= interruptNavigatingToPlayerWithinRange)
     {
       if (!Mathf.Approximately(device.LeftStickX, 0f) || !Mathf.Approximately(device.LeftStickY, 0f))
       {
@@ -478,7 +478,7 @@ public class Sidekick : MonoBehaviour, Damageable
     {
       return;
     }
-    var playerPosition = transform.position;
+    var sidekickPosition = transform.position;
     var playerPos = Player.Current.transform.position;
 
     var device = InputManager.ActiveDevice;
@@ -491,20 +491,20 @@ public class Sidekick : MonoBehaviour, Damageable
     {
       _rigidbody.velocity = moveDirection * moveSpeed * Sidekick.adjustableSpeedRate;
       _rigidbody.angularVelocity = Vector3.zero;
-      animator.SetBool(AnimatorPropertyKeys.Moving, moveDirection.magnitude == 0 ? false : true);
+      animator.SetBool(AnimatorPropertyKeys.Moving, moveDirection.magnitude != 0);
     }
     else
     {
       _rigidbody.velocity = moveDirection * moveSpeed;
       _rigidbody.angularVelocity = Vector3.zero;
-      animator.SetBool(AnimatorPropertyKeys.Moving, moveDirection.magnitude == 0 ? false : true);
+      animator.SetBool(AnimatorPropertyKeys.Moving, moveDirection.magnitude != 0);
     }
 
-    if (Vector3.Distance(playerPosition, playerPos) > maximumRangeFromPlayer)
+    if (Vector3.Distance(sidekickPosition, playerPos) > maximumRangeFromPlayer)
     {
       // A failed path search (false) falls back to teleporting onto the player, so the sidekick
       // never stays stranded beyond maximumRangeFromPlayer.
-      isNavigatingToPlayer = Pathfinder.FindPath(playerPosition, playerPos, _pathToPlayer);
+      isNavigatingToPlayer = Pathfinder.FindPath(sidekickPosition, playerPos, _pathToPlayer);
       if (isNavigatingToPlayer)
       {
         // FindPath fills the list starting with the sidekick's own position, so the first entry is
@@ -802,8 +802,8 @@ public class Sidekick : MonoBehaviour, Damageable
         CameraController.AddScreenShake(transform.up * flamethrowerKickBack);
         // Each flame is rotated by a random angle within ±flameArc degrees around Z to spread the
         // stream.
-        Quaternion randomGunRotationDegress = Quaternion.Euler(0, 0, Random.Range(-flameArc, flameArc));
-        Quaternion weaponSpraySpawnRotation = bulletSpawnPoint.rotation * randomGunRotationDegress;
+        Quaternion randomFlameRotationDegrees = Quaternion.Euler(0, 0, Random.Range(-flameArc, flameArc));
+        Quaternion weaponSpraySpawnRotation = bulletSpawnPoint.rotation * randomFlameRotationDegrees;
         if (isBulletPrefabsPooled)
         {
           Transform gunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[flamethrowerBulletPrefab.name];
@@ -857,8 +857,8 @@ public class Sidekick : MonoBehaviour, Damageable
         Transform newGunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name + " (Pooled)"];
         PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
 
-        Transform newCurrentBullet2 = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name + " (Pooled)"];
-        PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet2, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
+        Transform newGunBulletPrefab2 = PoolManager.Pools["Projectiles"].prefabs[shotgunBulletPrefab.name + " (Pooled)"];
+        PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab2, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
       }
       else
       {
@@ -876,14 +876,14 @@ public class Sidekick : MonoBehaviour, Damageable
         Transform newGunBulletPrefab = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
         PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab, bulletSpawnPointLeft.position, bulletSpawnPointLeft.rotation);
 
-        Transform newCurrentBullet2 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
-        PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet2, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
+        Transform newGunBulletPrefab2 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
+        PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab2, bulletSpawnPointLeftCenter.position, bulletSpawnPointLeftCenter.rotation);
 
-        Transform newCurrentBullet23 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
-        PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet23, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
+        Transform newGunBulletPrefab3 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
+        PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab3, bulletSpawnPointRightCenter.position, bulletSpawnPointRightCenter.rotation);
 
-        Transform newCurrentBullet3 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
-        PoolManager.Pools["Projectiles"].Spawn(newCurrentBullet3, bulletSpawnPointRight.position, bulletSpawnPointRight.rotation);
+        Transform newGunBulletPrefab4 = PoolManager.Pools["Projectiles"].prefabs[superShotgunBulletPrefab.name + " (Pooled)"];
+        PoolManager.Pools["Projectiles"].Spawn(newGunBulletPrefab4, bulletSpawnPointRight.position, bulletSpawnPointRight.rotation);
       }
       else
       {
@@ -906,8 +906,8 @@ public class Sidekick : MonoBehaviour, Damageable
     }
     else
     {
-      GameObject gameObject = (GameObject)Instantiate(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);
-      Destroy(gameObject.gameObject, timeTillDestroyDeathPrefab);
+      GameObject death = (GameObject)Instantiate(deathPrefab, transform.position - Vector3.forward, Quaternion.identity);
+      Destroy(death.gameObject, timeTillDestroyDeathPrefab);
     }
 
     CameraController.AddScreenShakeOverTime(0.5f, 1f);
