@@ -14,7 +14,7 @@ public class DisplayStats : MonoBehaviour
 
 		if(enemiesKillText != null)
 		{
-			enemiesKillText.text = string.Empty+enemiesKilled;
+			enemiesKillText.text = enemiesKilled.ToString();
 		}
 
 		// Read independently of the kill total; either text field may be left unassigned.
@@ -22,7 +22,7 @@ public class DisplayStats : MonoBehaviour
 		
 		if(commandosRescuedText != null)
 		{
-			commandosRescuedText.text = string.Empty+commandosRescued;
+			commandosRescuedText.text = commandosRescued.ToString();
 		}
 
 	}

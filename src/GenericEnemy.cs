@@ -77,13 +77,13 @@ public class GenericEnemy : MonoBehaviour, Damageable
     #endregion Death Parts Settings end
 
     
-    #region Inflict Damage End
+    #region Inflict Damage start
 
     [SerializeField] protected int damageInflictedOnTouch = 1; 
     public float damageInterval = 2f; //seconds between damages
     private float secondsSinceLastDamage = 0f;
 
-    #endregion Inflict Damage End
+    #endregion Inflict Damage end
 
     
     #region Enemy Lazy Timeout between shots Settings start
@@ -112,7 +112,7 @@ public class GenericEnemy : MonoBehaviour, Damageable
 	[SerializeField] protected int chanceToDropItemOnDeath = 25;
     [SerializeField] protected bool isDropItemDeathPrefabPooled = false;
     [SerializeField] protected GameObject dropItemOnDeathPrefab = null;
-	#endregion Drop Item on Death Settings start
+	#endregion Drop Item on Death Settings end
 
 
     #region PlayerWeapon Fire Rate and Kick Back Settings
